@@ -1,0 +1,71 @@
+using UnityEngine;
+
+[RequireComponent(typeof(UnityEngine.Animation))]
+public class AnimationSpeedController : MonoBehaviour {
+	public string controlledAnimationName;
+	public float animationMoveSpeed;
+	public float animationMinRandomSpeedFactor = 1.0f;
+	public float animationMaxRandomSpeedFactor = 1.0f;
+	private float animationSpeedFactor = 1.0f;	
+	private float objectScale = 1.0f;
+	
+	public int setAnimationLayer;
+	public AnimationBlendMode setAnimationBlendMode;
+	public Transform[] animationMixingTransforms;
+	
+	private Vector3 lastPosition;
+	private float lastAnimationSpeed;
+	
+	private void Start()
+	{
+		AnimationState animation = this.animation[controlledAnimationName];
+		if (animation == null)
+		{
+			Debug.LogError("AnimationSpeedController::Start - could not find animation " + controlledAnimationName + " in " + name);
+			enabled = false;
+			return;
+		}
+
+		animationSpeedFactor = 1.0f;
+		animationSpeedFactor = UnityEngine.Random.Range(animationMinRandomSpeedFactor, animationMaxRandomSpeedFactor);
+		
+		animation.layer = setAnimationLayer;
+		animation.blendMode = setAnimationBlendMode;
+		
+		foreach(Transform mixingTransform in animationMixingTransforms) 
+			animation.AddMixingTransform(mixingTransform);
+		
+		animation.speed = animationSpeedFactor;
+		animation.weight = 1;
+		
+		// start animation
+		this.animation.Play(animation.name);
+		
+		if (animationMoveSpeed != 0)
+			enabled = true;
+		else
+			enabled = false;
+		
+		objectScale = transform.lossyScale.x;
+	}
+	
+	private void Update() 
+	{
+		if (Time.deltaTime == 0)
+			return;
+		
+		AnimationState animationState = animation[controlledAnimationName];
+		
+		float moveDistance = (transform.position - lastPosition).magnitude;
+	    float moveSpeed = moveDistance / Time.deltaTime;
+		
+		float animationSpeed = moveSpeed / (animationMoveSpeed*animationSpeedFactor*objectScale);
+		if (animationSpeed != lastAnimationSpeed) 
+		{
+			animationState.speed = animationSpeed;
+			lastAnimationSpeed = animationSpeed;
+		}
+		
+		lastPosition = transform.position;
+	}
+}

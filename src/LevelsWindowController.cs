@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class LevelsWindowController : WindowController 
+{
+	void OnEnable()
+	{
+		GameManager.Instance.EnableMenuButton();
+	}
+}
