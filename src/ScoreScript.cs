@@ -146,7 +146,7 @@ public class ScoreScript : Singleton<ScoreScript>
         }
 
         levelTargetTextController.ActivateWindow();
-        if (GameManager.Instance.GetCurrentLevel().gameMode == SmashLevelDefinition.GameMode.Classic)
+        if (GameManager.Instance.GetCurrentLevel().gameMode == SmashLevelDefinition.GameMode.Endless)
         {
             yield return new WaitForSeconds(4f);
             levelTargetTextController.DeactivateWindow();
@@ -160,7 +160,7 @@ public class ScoreScript : Singleton<ScoreScript>
         int currentKills = GameManager.Instance.smasher.GetCurrentGameKills();
         int currentPassedSeconds = (int)GameManager.Instance.ElapsedGameTime();
 
-        if (currentLevel.gameMode == SmashLevelDefinition.GameMode.Classic)
+        if (currentLevel.gameMode == SmashLevelDefinition.GameMode.Endless)
         {
             levelTargetText.text = "Hold them as long as you can!";
             levelTargetText.Commit();
