@@ -199,7 +199,12 @@ public class GameHost
 		foreach (LevelInfoWindowController info in UnityEngine.Object.FindObjectsOfType(typeof(LevelInfoWindowController)))
 		{
 			GameObject[] medals = { info.bronzeMedal, info.silverMedal, info.goldMedal, info.personalBestBadge };
-			screen["medals " + info.name] = string.Join(", ", medals.Where(medal => medal.activeSelf).Select(medal => medal.name));
+			string shownMedals = string.Join(", ", medals.Where(medal => medal.activeSelf).Select(medal => medal.name));
+			if (shownMedals.Length > 0)
+			{
+				screen["medals " + info.name] = shownMedals;
+			}
+			// string.Join(", ", medals.Where(medal => medal.activeSelf).Select(medal => medal.name));
 		}
 		List<string> buttons = new List<string>();
 		foreach (tk2dUIItem item in UnityEngine.Object.FindObjectsOfType(typeof(tk2dUIItem)))
@@ -210,7 +215,10 @@ public class GameHost
 			}
 		}
 		buttons.Sort(string.CompareOrdinal);
-		screen["buttons"] = string.Join(", ", buttons);
+		if (buttons.Count > 0)
+		{
+			screen["buttons"] = string.Join(", ", buttons);
+		}
 		foreach (SmashEnemy enemy in UnityEngine.Object.FindObjectsOfType(typeof(SmashEnemy)))
 		{
 			if (!enemyNumbers.ContainsKey(enemy))

@@ -209,9 +209,9 @@ public class GameScene
 		SmashContainer windContainer = ClickToUse("Wind Spell", windSmash);
 		gameManager.smashContainerCollections = new[]
 		{
-			Collection("Spell Collection", 7.8f, spell),
-			Collection("Sword Collection", 6.6f, swordContainer),
-			Collection("Wind Collection", 5.4f, windContainer)
+			Collection("Spell Collection", 7.8f, -3.5f, spell),
+			Collection("Sword Collection", 6.6f, -4.6f, swordContainer),
+			Collection("Wind Collection", 5.4f, -4.6f, windContainer)
 		};
 
 		// zombies and a friend
@@ -287,9 +287,9 @@ public class GameScene
 		return container;
 	}
 
-	private SmashContainerCollection Collection(string name, float x, SmashContainer prefab)
+	private SmashContainerCollection Collection(string name, float x, float y, SmashContainer prefab)
 	{
-		GameObject go = Obj(name, null, x, 3.8f);
+		GameObject go = Obj(name, null, x, y);
 		SmashContainerCollection collection = Add<SmashContainerCollection>(go);
 		collection.containerPrefab = prefab;
 		collection.counter = Text("Count", go, 0.4f, -0.4f);
@@ -301,8 +301,8 @@ public class GameScene
 		GameObject go = Prefab(name, 0, -2.5f);
 		go.layer = EnemiesLayer;
 		Add<Health>(go).health = 100;
-		Add<BoxCollider>(go).size = new Vector3(1, 2, 1);
-		Add<BoxCollider2D>(go).size = new Vector2(1, 2);
+		Add<BoxCollider>(go).size = new Vector3(1.2f, 4, 1);
+		Add<BoxCollider2D>(go).size = new Vector2(1.2f, 4);
 		Add<tk2dUIItem>(go);
 		Add<SimpleObjectMover>(go).speed = new Vector2(isFriend ? 2.0f : 1.2f, 0);
 		Animation animation = Add<Animation>(go);

@@ -1,5 +1,4 @@
-// Stand-in for Unity's Animation, AnimationState, AnimationClip, AnimationBlendMode and Animator (the engine is not on this machine).
-// Nothing is animated: the states keep their settings and whether they play.
+// Stand-in for Unity's Animation, AnimationState, AnimationClip, AnimationBlendMode and Animator (the engine is not on this machine): nothing is animated.
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
-// Stand-in for Unity's Renderer, MeshRenderer, TrailRenderer, Light, AudioSource, AudioClip and ParticleSystem (the engine is not on this machine).
-// Nothing is drawn or heard: they keep their settings and state.
+// Stand-in for Unity's Renderer, MeshRenderer, TrailRenderer, Light, AudioSource, AudioClip and ParticleSystem (the engine is not on this machine): nothing is drawn or heard.
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 // Stand-in for Unity's 3D physics: Physics, RaycastHit, Collider, BoxCollider, Rigidbody, SpringJoint, LayerMask (the engine is not on this machine).
-// Not a physics engine: bodies move by their velocity, boxes are axis aligned (rotation ignored), no collisions are resolved.
 using System;
 using System.Collections.Generic;
 
@@ -84,6 +83,7 @@ namespace UnityEngine
 		public float damper { get; set; } = 0.2f;
 	}
 
+	// Not a physics engine: bodies move by their velocity, boxes are axis aligned (rotation ignored), no collisions are resolved.
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = -5;

@@ -1,11 +1,11 @@
-// Stand-in for Unity's UnityEngine.PlayerPrefs (the engine is not on this machine): a JSON file at Host.playerPrefsPath,
-// read at first use; Save writes it. Without a path the values live in memory only.
+// Stand-in for Unity's UnityEngine.PlayerPrefs (the engine is not on this machine): kept in a JSON file at Host.playerPrefsPath.
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
 
 namespace UnityEngine
 {
+	// read at first use; Save writes the file. Without a path the values live in memory only.
 	public static class PlayerPrefs
 	{
 		internal static Dictionary<string, object> cache;
