@@ -67,7 +67,7 @@ public class GameHost
 		}
 	}
 
-	private Touch MakeTouch(TouchPhase phase, Vector2 position, Vector2 delta, int tapCount)
+	private static Touch MakeTouch(TouchPhase phase, Vector2 position, Vector2 delta, int tapCount)
 	{
 		Touch touch = new Touch();
 		touch.fingerId = 0;
@@ -80,34 +80,33 @@ public class GameHost
 		return touch;
 	}
 
-	public void Tap(float x, float y)
+	// one finger: down, moving over 0.3 seconds unless it stays, up
+	public static void TouchPath(Vector2 from, Vector2 to, int tapCount)
 	{
-		Vector2 position = new Vector2(x, y);
-		Host.mousePosition = position;
-		Host.SetTouches(MakeTouch(TouchPhase.Began, position, Vector2.zero, 1));
-		Host.Step(FrameTime);
-		Host.SetTouches(MakeTouch(TouchPhase.Ended, position, Vector2.zero, 1));
-		Host.Step(FrameTime);
-		Host.SetTouches();
-	}
-
-	// a moving touch over 0.3 seconds
-	public void Swipe(float x1, float y1, float x2, float y2)
-	{
-		Vector2 from = new Vector2(x1, y1);
-		Vector2 to = new Vector2(x2, y2);
-		int steps = 9;
-		Host.SetTouches(MakeTouch(TouchPhase.Began, from, Vector2.zero, 0));
+		int steps = from == to ? 0 : 9;
+		Host.mousePosition = from;
+		Host.SetTouches(MakeTouch(TouchPhase.Began, from, Vector2.zero, tapCount));
 		Host.Step(FrameTime);
 		for (int i = 1; i <= steps; i++)
 		{
 			Vector2 delta = (to - from) / steps;
-			Host.SetTouches(MakeTouch(TouchPhase.Moved, from + delta * i, delta, 0));
+			Host.mousePosition = from + delta * i;
+			Host.SetTouches(MakeTouch(TouchPhase.Moved, from + delta * i, delta, tapCount));
 			Host.Step(FrameTime);
 		}
-		Host.SetTouches(MakeTouch(TouchPhase.Ended, to, Vector2.zero, 0));
+		Host.SetTouches(MakeTouch(TouchPhase.Ended, to, Vector2.zero, tapCount));
 		Host.Step(FrameTime);
 		Host.SetTouches();
+	}
+
+	public void Tap(float x, float y)
+	{
+		TouchPath(new Vector2(x, y), new Vector2(x, y), 1);
+	}
+
+	public void Swipe(float x1, float y1, float x2, float y2)
+	{
+		TouchPath(new Vector2(x1, y1), new Vector2(x2, y2), 0);
 	}
 
 	public bool Click(string name)

@@ -254,11 +254,11 @@ public class GameScene
 		Add<SimpleObjectMover>(smasherObject);
 
 		// tutorials: a hand that shows the sword and the thrown spell
-		GameObject swordTip = Tutorial("Sword Tutorial", swordContainer);
+		GameObject swordTip = Tutorial("Sword Tutorial", swordContainer, 1);
 		SwordUsageAnimation swordLesson = Add<SwordUsageAnimation>(swordTip);
 		swordLesson.learningSwordPrefab = swordContainer;
 		Hands(swordTip, out swordLesson.handNotPressing, out swordLesson.handPressing, out swordLesson.clickAudio, out swordLesson.slurpAudio);
-		GameObject throwTip = Tutorial("Throw Tutorial", spell);
+		GameObject throwTip = Tutorial("Throw Tutorial", spell, 6);
 		ThrowSpellAnimation throwLesson = Add<ThrowSpellAnimation>(throwTip);
 		throwLesson.thrownSpellPrefab = spell;
 		Hands(throwTip, out throwLesson.handNotPressing, out throwLesson.handPressing, out throwLesson.clickAudio, out throwLesson.slurpAudio);
@@ -301,8 +301,8 @@ public class GameScene
 		GameObject go = Prefab(name, 0, -2.5f);
 		go.layer = EnemiesLayer;
 		Add<Health>(go).health = 100;
-		Add<BoxCollider>(go).size = new Vector3(1.2f, 4, 1);
-		Add<BoxCollider2D>(go).size = new Vector2(1.2f, 4);
+		Add<BoxCollider>(go).size = new Vector3(1.2f, 4.4f, 1);
+		Add<BoxCollider2D>(go).size = new Vector2(1.2f, 4.4f);
 		Add<tk2dUIItem>(go);
 		Add<SimpleObjectMover>(go).speed = new Vector2(isFriend ? 2.0f : 1.2f, 0);
 		Animation animation = Add<Animation>(go);
@@ -326,13 +326,13 @@ public class GameScene
 		return enemy;
 	}
 
-	private GameObject Tutorial(string name, SmashContainer container)
+	private GameObject Tutorial(string name, SmashContainer container, float delay)
 	{
 		GameObject go = Prefab(name);
 		Add<AudioSource>(go);
 		LevelStartPlayerTip tip = Add<LevelStartPlayerTip>(go);
 		tip.dropContainers = new[] { container, container };
-		tip.delayBeforeDropContainers = 1;
+		tip.delayBeforeDropContainers = delay;
 		return go;
 	}
 
