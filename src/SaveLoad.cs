@@ -94,7 +94,7 @@ public class SaveLoad: MonoBehaviour{
 				if(weeklyLocalHs.Count > 0){
 					AddListToPrefs(listIndex, "weekly", weeklyLocalHs);
 				}
-				listIndex++;
+				if(alltimeLocalHs.Count > 0) listIndex++;
 			}
 		}
 		
