@@ -20,7 +20,7 @@ public class DroppableSmashBodypart : MonoBehaviour {
 		bodypart.rigidbody.AddExplosionForce(Random.Range(50.0f, 500.0f) * (0.25f + 1.5f*removalForce), explosionPoint, 10.0f);
 		bodypart.rigidbody.AddTorque(0.0f, 0.0f, Random.Range(-350.0f, 350.0f));
 		
-		bodypart.minYPosition = bodypart.transform.position.z;
+		bodypart.minYPosition = minBodypartY;
 		
 		gameObject.SetActive(false);
 	}

@@ -12,7 +12,7 @@ public class InternationalizationHelper : MonoBehaviour
 	public static string ConvertUnicodeToAscii(string unicodeStr, bool skipNonConvertibleChars = false)
 	{
 		if (string.IsNullOrEmpty(unicodeStr)) return unicodeStr;
-		string formattedStr = unicodeStr.Normalize(NormalizationForm.FormKC);
+		string formattedStr = unicodeStr.Normalize(NormalizationForm.FormKD);
 		if (skipNonConvertibleChars)
 		{
 			var nonDiacriticChars = formattedStr.ToCharArray().Where(c => c <= 0x7f).ToArray();
