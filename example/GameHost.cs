@@ -232,6 +232,13 @@ public class GameHost
 			FlingController fling = container.GetComponentInChildren<FlingController>();
 			screen["container " + container.name] = ScreenPosition(fling != null ? fling.transform.position : container.transform.position);
 		}
+		foreach (MeshRenderer hand in UnityEngine.Object.FindObjectsOfType(typeof(MeshRenderer)))
+		{
+			if (hand.enabled && hand.transform.parent?.GetComponent<LevelStartPlayerTip>() != null)
+			{
+				screen["tutorial " + hand.name] = ScreenPosition(hand.transform.position);
+			}
+		}
 		Smasher smasher = scene.gameManager.smasher;
 		screen["wizard"] = smasher.isGone ? "gone" : ScreenPosition(smasher.transform.position);
 		return screen;
