@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		// every call, "ClassName.Method(args)"; the constructor is "ClassName.<init>(args)"
 		public static List<string> calls = new List<string>();
@@ -20,7 +20,6 @@ namespace UnityEngine
 
 		public void Call(string methodName, params object[] args) { Record(methodName, args); }
 		public void CallStatic(string methodName, params object[] args) { Record(methodName, args); }
-		public void Dispose() { }
 
 		void Record(string methodName, object[] args)
 		{

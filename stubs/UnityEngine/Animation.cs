@@ -76,12 +76,6 @@ namespace UnityEngine
 				if (s.clip == clip) return Play(s.name);
 			return false;
 		}
-
-		public bool IsPlaying(string name)
-		{
-			AnimationState s = this[name];
-			return s != null && s.enabled;
-		}
 	}
 
 	public class Animator : Behaviour { }

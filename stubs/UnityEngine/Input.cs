@@ -25,8 +25,6 @@ namespace UnityEngine
 		internal static HashSet<KeyCode> pressed = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
 
 		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
-		public static int touchCount { get { return current.Length; } }
-		public static Touch GetTouch(int index) { return current[index]; }
 		public static Vector3 mousePosition { get { return mouse; } }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 

@@ -58,6 +58,5 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName) { Host.StopCoroutines(c => ReferenceEquals(c.owner, this) && c.methodName == methodName); }
 		public void StopCoroutine(IEnumerator routine) { Host.StopCoroutines(c => ReferenceEquals(c.owner, this) && c.routine == routine); }
 		public void StopCoroutine(Coroutine routine) { Host.StopCoroutines(c => ReferenceEquals(c, routine)); }
-		public void StopAllCoroutines() { Host.StopCoroutines(c => ReferenceEquals(c.owner, this)); }
 	}
 }

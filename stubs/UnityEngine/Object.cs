@@ -33,7 +33,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (Alive(obj)) Host.destroyQueue.Add((obj, Time.time + t)); }
-		public static void DestroyImmediate(Object obj) { Host.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target) { }
 
 		// active objects only; for a component type, the first such component (enabled or not)

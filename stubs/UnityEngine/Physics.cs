@@ -213,16 +213,5 @@ namespace UnityEngine
 		internal static void ResetNames() { names = BuiltIn(); }
 
 		public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] ?? "" : ""; }
-		public static int GetMask(params string[] layerNames)
-		{
-			int m = 0;
-			foreach (string n in layerNames)
-			{
-				int layer = NameToLayer(n);
-				if (layer >= 0) m |= 1 << layer;
-			}
-			return m;
-		}
 	}
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
 		class Stored
 		{
 			public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-			public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
 			public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
 		}
 
@@ -27,7 +26,6 @@ namespace UnityEngine
 				if (string.IsNullOrEmpty(path) || !File.Exists(path)) return cache;
 				Stored f = JsonSerializer.Deserialize<Stored>(File.ReadAllText(path));
 				foreach (var p in f.ints) cache[p.Key] = p.Value;
-				foreach (var p in f.floats) cache[p.Key] = p.Value;
 				foreach (var p in f.strings) cache[p.Key] = p.Value;
 				return cache;
 			}
@@ -37,12 +35,9 @@ namespace UnityEngine
 
 		public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
 		public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-		public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
 		public static void SetString(string key, string value) { Prefs[key] = value ?? ""; }
 		public static void SetInt(string key, int value) { Prefs[key] = value; }
-		public static void SetFloat(string key, float value) { Prefs[key] = value; }
 		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-		public static void DeleteKey(string key) { Prefs.Remove(key); }
 		public static void DeleteAll() { Prefs.Clear(); }
 
 		public static void Save()
@@ -53,7 +48,6 @@ namespace UnityEngine
 			foreach (var p in Prefs)
 			{
 				if (p.Value is int i) f.ints[p.Key] = i;
-				else if (p.Value is float x) f.floats[p.Key] = x;
 				else f.strings[p.Key] = (string)p.Value;
 			}
 			string dir = Path.GetDirectoryName(Path.GetFullPath(path));

@@ -97,8 +97,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 
 		// a child by name, or a path of names "a/b"
 		public Transform Find(string name)

@@ -48,7 +48,6 @@ namespace UnityEngine
 
 		internal void Wait() { request.Wait(); }
 
-		public bool isDone { get { return request.IsCompleted; } }
 		public string error { get { return request.Result.error; } }
 		public byte[] bytes { get { return request.Result.bytes ?? new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
