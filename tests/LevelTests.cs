@@ -13,7 +13,7 @@ public class LevelTests
 		Assert.True(zombie == null);
 		host.Run(1);
 		Assert.Equal(1, host.scene.gameManager.smasher.GetCurrentGameKills());
-		Assert.Matches("^1[0-9] pts$", Play.Text(host, "HUD/Score"));
+		Assert.Matches("^1[12] pts$", Play.Text(host, "HUD/Score"));
 	}
 
 	[Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -77,6 +78,22 @@ public class ScoreTests
 		HighScoreList list = host.scene.gameManager.GetPlayersHighScoreList(0, 0);
 		Assert.Equal(1, list.Count);
 		Assert.Equal("B", list.GetName(0));
+	}
+
+	[Fact]
+	public void WindowsSlideInAndOutAndGameInfoNamesTheVersion()
+	{
+		GameHost host = Play.Start(lite: true);
+		WindowController info = host.scene.gameManager.gameInfoWindow;
+		Assert.True(host.Click("Info"));
+		host.Run(0.1f);
+		Assert.True(info.transform.localPosition.y > 1);
+		host.Run(0.5f);
+		Assert.Equal(info.activatedTargetPosition, info.transform.localPosition);
+		Assert.Equal("Magical Zombie Smasher Lite 1.0", Play.Text(host, "Game Info/Header"));
+		Play.Click(host, "Close Info");
+		Assert.False(info.gameObject.activeSelf);
+		Assert.Equal("window Main Menu", host.Screen().Keys.Where(key => key.StartsWith("window")).Single());
 	}
 
 	static HighScoreList List(HighScoreList.HighScoreListType type)

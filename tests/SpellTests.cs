@@ -38,7 +38,8 @@ public class SpellTests
 		Assert.Equal(1, Object.FindObjectOfType(typeof(GameInputController)) is GameInputController input ? input.CountSwipeHandlers() : 0);
 		Vector3 at = Play.ScreenPoint(host.scene.gameManager.activeEnemies[0]);
 		host.Swipe(0, at.y, 1000, at.y);
-		host.Run(1);
+		host.Run(0.3f);
+		Assert.Equal("2 x Combo!", Play.Text(host, "HUD/Combo/Text"));
 		Assert.Equal(2, host.scene.gameManager.smasher.GetCurrentGameKills());
 	}
 
