@@ -203,7 +203,6 @@ public class GameHost
 			{
 				screen["medals " + info.name] = shownMedals;
 			}
-			// string.Join(", ", medals.Where(medal => medal.activeSelf).Select(medal => medal.name));
 		}
 		List<string> buttons = new List<string>();
 		foreach (tk2dUIItem item in UnityEngine.Object.FindObjectsOfType(typeof(tk2dUIItem)))
