@@ -18,7 +18,8 @@ public class EffectTests
 		Assert.True(Play.Until(host, () => (bolt = Object.FindObjectOfType(typeof(LightningBolt)) as LightningBolt) != null, 1));
 		Assert.Equal(zombie.transform.position, bolt.target);
 		host.Run(0.2f);
-		Assert.NotNull(Object.FindObjectOfType(typeof(SmashDroppedBodypart)));
+		SmashDroppedBodypart arm = Object.FindObjectOfType(typeof(SmashDroppedBodypart)) as SmashDroppedBodypart;
+		Assert.Equal(-2.5f, arm.minYPosition);
 		EffectEnabler death = Object.FindObjectOfType(typeof(EffectEnabler)) as EffectEnabler;
 		Assert.True(death.GetComponent<ParticleSystem>().particleCount > 0 || death.GetComponent<AudioSource>().isPlaying);
 		host.Run(6);
