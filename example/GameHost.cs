@@ -137,9 +137,10 @@ public class GameHost
 				case "tap": Tap(Number(words[1]), Number(words[2])); Run(1.0f); break;
 				case "swipe": Swipe(Number(words[1]), Number(words[2]), Number(words[3]), Number(words[4])); Run(1.0f); break;
 				case "click":
-					if (!Click(string.Join(" ", words.Skip(1))))
+					string name = string.Join(" ", words.Skip(1));
+					if (!Click(name))
 					{
-						return "no button '" + string.Join(" ", words.Skip(1)) + "' on the screen\n";
+						return "no button '" + name + "' on the screen\n";
 					}
 					Run(1.0f);
 					break;

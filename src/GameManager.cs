@@ -119,11 +119,10 @@ public class GameManager : Singleton<GameManager>
 		{
 			for (int level = 0; level < phases[phase].levels.Length; level++)
 			{
-				string levelId = phases[phase].levels[level].levelId;
-				GetHighScoreListInternal(levelId + ".alltime");
-				GetHighScoreListInternal(levelId + ".weekly").MaxScoreKeepDays = 7;
-				GetHighScoreListInternal(levelId + ".friends").ListType = HighScoreList.HighScoreListType.RankingList;
-				HighScoreList globalList = GetHighScoreListInternal(levelId + ".global");
+				GetPlayersHighScoreList(phase, level);
+				GetPlayersWeeklyHighScoreList(phase, level).MaxScoreKeepDays = 7;
+				GetFriendHighScoreList(phase, level).ListType = HighScoreList.HighScoreListType.RankingList;
+				HighScoreList globalList = GetGlobalHighScoreList(phase, level);
 				globalList.ListType = HighScoreList.HighScoreListType.RankingList;
 				globalList.MaxScoreKeepDays = 7;
 				globalList.mapsToTopListOnServer = true;
@@ -187,10 +186,8 @@ public class GameManager : Singleton<GameManager>
 		nextEnemySpawnTime = Time.time + 60.0f / addRate;
 
 		SmashEnemy enemy = Instantiate(appeared[UnityEngine.Random.Range(0, appeared.Count)]) as SmashEnemy;
-		Camera camera = Camera.main;
-		float leftEdge = camera.transform.position.x - camera.orthographicSize * camera.aspect;
 		Vector3 position = enemy.transform.position;
-		position.x = leftEdge - enemySpawnMarginX;
+		position.x = GetScreenLeftEdge() - enemySpawnMarginX;
 		enemy.transform.position = position;
 		SimpleObjectMover mover = enemy.GetComponent<SimpleObjectMover>();
 		if (mover != null)
@@ -283,11 +280,15 @@ public class GameManager : Singleton<GameManager>
 		return levelResultScore;
 	}
 
-	public float GetVisibleDistanceToSmasher()
+	private float GetScreenLeftEdge()
 	{
 		Camera camera = Camera.main;
-		float leftEdge = camera.transform.position.x - camera.orthographicSize * camera.aspect;
-		return smasher.transform.position.x - leftEdge;
+		return camera.transform.position.x - camera.orthographicSize * camera.aspect;
+	}
+
+	public float GetVisibleDistanceToSmasher()
+	{
+		return smasher.transform.position.x - GetScreenLeftEdge();
 	}
 
 	public RaycastHit2D[] GetHitEnemies(Vector3 start, Vector3 end)
@@ -370,8 +371,7 @@ public class GameManager : Singleton<GameManager>
 
 		smasher.AddKill();
 		SmashLevelDefinition level = GetCurrentLevel();
-		float scoreMultiplier = level.initialScoreMultiplier + level.scoreMultiplierIncreasePerMinute * ElapsedGameTime() / 60.0f;
-		smasher.AddScore(enemy.pointsForKill * scoreMultiplier);
+		AddScoreFor(enemy);
 		smasher.OnEnemyKilled(enemy);
 
 		comboLength = Time.time - lastKillTime <= comboMaxKillInterval ? comboLength + 1 : 1;
@@ -388,6 +388,14 @@ public class GameManager : Singleton<GameManager>
 		}
 	}
 
+	// points times the level's score multiplier, which grows per minute
+	private void AddScoreFor(SmashEnemy enemy)
+	{
+		SmashLevelDefinition level = GetCurrentLevel();
+		float scoreMultiplier = level.initialScoreMultiplier + level.scoreMultiplierIncreasePerMinute * ElapsedGameTime() / 60.0f;
+		smasher.AddScore(enemy.pointsForKill * scoreMultiplier);
+	}
+
 	public void OnFriendSaved(SmashEnemy friend)
 	{
 		if (!gameOn || !activeEnemies.Remove(friend))
@@ -395,12 +403,11 @@ public class GameManager : Singleton<GameManager>
 			return;
 		}
 		savedFriends++;
-		SmashLevelDefinition level = GetCurrentLevel();
-		float scoreMultiplier = level.initialScoreMultiplier + level.scoreMultiplierIncreasePerMinute * ElapsedGameTime() / 60.0f;
-		smasher.AddScore(friend.pointsForKill * scoreMultiplier);
+		AddScoreFor(friend);
 		UpdateTarget();
 		Destroy(friend.gameObject, 2.0f);
 
+		SmashLevelDefinition level = GetCurrentLevel();
 		if (level.gameMode == SmashLevelDefinition.GameMode.LimitedFriends && savedFriends >= level.friendLimit)
 		{
 			FinishLevel();

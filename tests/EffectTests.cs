@@ -9,8 +9,7 @@ public class EffectTests
 	{
 		GameHost host = Play.Start();
 		Play.Level(host, 1);
-		SmashEnemy zombie = null;
-		Assert.True(Play.Until(host, () => (zombie = host.scene.gameManager.activeEnemies.Find(e => Play.ScreenPoint(e).x > 500)) != null, 20));
+		SmashEnemy zombie = Play.Enemy(host, 500, 20);
 		Assert.InRange(zombie.animation["walk"].speed, 1.0f, 1.3f);
 		Vector3 at = Play.ScreenPoint(zombie);
 		host.Tap(at.x, at.y);

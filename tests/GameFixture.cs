@@ -33,6 +33,17 @@ public static class Play
 		Click(host, "Play Level");
 	}
 
+	// plays a level, kills a zombie and waits for the results window
+	public static int FinishLevel(GameHost host, int level)
+	{
+		GameManager gm = host.scene.gameManager;
+		Level(host, level);
+		TapEnemy(host);
+		Assert.True(Until(host, () => gm.levelCompletedWindow.gameObject.activeSelf, 40));
+		host.Run(3);
+		return gm.GetCurrentLevelResultScore();
+	}
+
 	public static bool Until(GameHost host, Func<bool> condition, float seconds)
 	{
 		for (float t = 0; t < seconds && !condition(); t += GameHost.FrameTime)
@@ -48,11 +59,18 @@ public static class Play
 		return Camera.main.WorldToScreenPoint(thing.transform.position + (box != null ? (Vector3)box.center : Vector3.zero));
 	}
 
+	// waits for a zombie (or a friend) on the screen past minScreenX
+	public static SmashEnemy Enemy(GameHost host, float minScreenX, float seconds, bool friend = false)
+	{
+		SmashEnemy target = null;
+		Assert.True(Until(host, () => (target = host.scene.gameManager.activeEnemies.Find(e => e.isFriend == friend && ScreenPoint(e).x > minScreenX)) != null, seconds));
+		return target;
+	}
+
 	// waits for a zombie (or a friend) well on the screen and taps it
 	public static SmashEnemy TapEnemy(GameHost host, bool friend = false)
 	{
-		SmashEnemy target = null;
-		Assert.True(Until(host, () => (target = host.scene.gameManager.activeEnemies.Find(e => e.isFriend == friend && ScreenPoint(e).x > 100)) != null, 30));
+		SmashEnemy target = Enemy(host, 100, 30, friend);
 		Vector3 at = ScreenPoint(target);
 		host.Tap(at.x, at.y);
 		host.Run(0.5f);

@@ -7,22 +7,11 @@ using Xunit;
 // Jobs 5, 6, 7 and 9: the score HUD, high-score lists, save and load, and the menus around them.
 public class ScoreTests
 {
-	static int FinishLevel(GameHost host, int level)
-	{
-		GameManager gm = host.scene.gameManager;
-		gm.phases[0].levels[2].timeLimit = 12;
-		Play.Level(host, level);
-		Play.TapEnemy(host);
-		Assert.True(Play.Until(host, () => gm.levelCompletedWindow.gameObject.activeSelf, 40));
-		host.Run(3);
-		return gm.GetCurrentLevelResultScore();
-	}
-
 	[Fact]
 	public void FinishedLevelScoreIsShownInMyBestScores()
 	{
 		GameHost host = Play.Start();
-		int score = FinishLevel(host, 1);
+		int score = Play.FinishLevel(host, 1);
 		Play.Click(host, "Scores");
 		Assert.Equal("1.1 - My Best Scores", Play.Text(host, "Scores/Header"));
 		Assert.Equal("1. Me " + score, host.Screen()["scores list"]);
@@ -54,7 +43,8 @@ public class ScoreTests
 	{
 		string prefs = Path.Combine(Path.GetTempPath(), "mzs-test-" + Guid.NewGuid().ToString("N") + ".json");
 		GameHost host = Play.Start(prefs: prefs);
-		int score = FinishLevel(host, 3);
+		host.scene.gameManager.phases[0].levels[2].timeLimit = 12;
+		int score = Play.FinishLevel(host, 3);
 		string playerId = host.scene.gameManager.PlayerId;
 
 		host = Play.Start(prefs: prefs);

@@ -16,12 +16,9 @@ public class SocialTests
 
 	static int FinishLevel(GameHost host)
 	{
-		Play.Level(host, 1);
-		Play.TapEnemy(host);
-		Assert.True(Play.Until(host, () => host.scene.gameManager.levelCompletedWindow.gameObject.activeSelf, 40));
-		host.Run(2);
+		int score = Play.FinishLevel(host, 1);
 		Play.Click(host, "Back to Menu");
-		return host.scene.gameManager.GetCurrentLevelResultScore();
+		return score;
 	}
 
 	static GameHost LoggedIn(string facebookFile, string scoreServerUrl)

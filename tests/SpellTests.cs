@@ -49,8 +49,7 @@ public class SpellTests
 		GameHost host = Play.Start();
 		Play.Level(host, 1);
 		SmashContainer spell = Collect(host, 0);
-		SmashEnemy zombie = null;
-		Assert.True(Play.Until(host, () => (zombie = host.scene.gameManager.activeEnemies.Find(e => Play.ScreenPoint(e).x > 300)) != null, 20));
+		SmashEnemy zombie = Play.Enemy(host, 300, 20);
 		Vector3 from = Camera.main.WorldToScreenPoint(spell.GetComponentInChildren<FlingController>().transform.position);
 		Vector3 to = Play.ScreenPoint(zombie);
 		host.Swipe(from.x, from.y, from.x - (from.x - to.x) / 3, from.y - (from.y - to.y) / 3);
@@ -65,8 +64,7 @@ public class SpellTests
 		GameHost host = Play.Start();
 		Play.Level(host, 1);
 		SmashContainer wind = Collect(host, 2);
-		SmashEnemy zombie = null;
-		Assert.True(Play.Until(host, () => (zombie = host.scene.gameManager.activeEnemies.Find(e => Play.ScreenPoint(e).x > 100)) != null, 20));
+		SmashEnemy zombie = Play.Enemy(host, 100, 20);
 		Play.Click(host, wind.name);
 		float x = zombie.transform.position.x;
 		host.Run(1);
