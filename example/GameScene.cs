@@ -207,6 +207,7 @@ public class GameScene
 
 		SmashContainer swordContainer = ClickToUse("Sword Spell", swordSmash);
 		SmashContainer windContainer = ClickToUse("Wind Spell", windSmash);
+		gameManager.rewardSwordPrefab = swordContainer;
 		gameManager.smashContainerCollections = new[]
 		{
 			Collection("Spell Collection", 7.8f, -3.5f, spell),

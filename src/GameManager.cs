@@ -25,6 +25,7 @@ public class GameManager : Singleton<GameManager>
 	public ScoreScript scoreScript;
 	public SmashPhaseDefinition[] phases;
 	public SmashContainerCollection[] smashContainerCollections;
+	public SmashContainer rewardSwordPrefab;
 
 	public MainMenuWindowController mainMenuWindow;
 	public LevelsWindowController levelsWindow;
@@ -326,6 +327,18 @@ public class GameManager : Singleton<GameManager>
 		scoreScript.SetActive(true);
 		SetNextTarget(0);
 
+		for (int i = 0; i < newRewardPoints; i++)
+		{
+			Vector3 pos = smasher.transform.position;
+			pos.z += i * 0.01f;
+			OnSmashContainerDropped(pos, rewardSwordPrefab).isPersistentBetweenLevels = true;
+		}
+		if (newRewardPoints > 0)
+		{
+			newRewardPoints = 0;
+			SaveLoad.SaveGame();
+		}
+
 		if (level.playerTipGameObject != null)
 		{
 			playerTip = Instantiate(level.playerTipGameObject) as GameObject;
@@ -557,7 +570,7 @@ public class GameManager : Singleton<GameManager>
 		OnSmashContainerDropped(enemy.dropPoint.transform.position, containerPrefab);
 	}
 
-	public void OnSmashContainerDropped(Vector3 position, SmashContainer containerPrefab)
+	public SmashContainer OnSmashContainerDropped(Vector3 position, SmashContainer containerPrefab)
 	{
 		SmashContainer container = Instantiate(containerPrefab) as SmashContainer;
 		container.transform.position = position;
@@ -576,6 +589,7 @@ public class GameManager : Singleton<GameManager>
 			mover.hoverTargetPosition = container.targetCollection.transform.position;
 		}
 		droppedContainers.Add(container);
+		return container;
 	}
 
 	public void OnSmashContainerSmashed(SmashContainer container)

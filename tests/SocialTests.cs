@@ -60,7 +60,7 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void InvitedFriendWhoJoinedGivesRewardAndUnlocksLevels()
+	public void InvitedFriendWhoJoinedUnlocksLevelsAndGivesASword()
 	{
 		string file = FacebookFile("100", "Alice", "200", "Bob", false);
 		GameHost host = Play.Start(lite: true, facebookFile: file);
@@ -83,6 +83,14 @@ public class SocialTests
 		Assert.Equal(1, gm.localRewardPoints);
 		Assert.StartsWith("Bob started playing after getting your invite! You got access to 1 new levels", Play.Text(host, "Friend Joined/Info"));
 		Assert.False(gm.IsCurrentLevelLockedByLiteVersion());
+
+		// the promised sword comes at the next level start, once, and stays while unused
+		Play.Click(host, "Close Friend Info");
+		Play.FinishLevel(host, 1);
+		Assert.Equal(0, PlayerPrefs.GetInt("NewRewardPoints"));
+		Play.Click(host, "Play Again");
+		Assert.Equal("Sword Spell(Clone)", host.Screen()["buttons"]);
+		Assert.Null(Play.Text(host, "Sword Collection/Count"));
 	}
 
 	[Fact]
