@@ -47,6 +47,7 @@ public class AnimationSpeedController : MonoBehaviour {
 			enabled = false;
 		
 		objectScale = transform.lossyScale.x;
+		lastPosition = transform.position;
 	}
 	
 	private void Update() 

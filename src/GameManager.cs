@@ -72,7 +72,6 @@ public class GameManager : Singleton<GameManager>
 	private bool gameOn = false;
 	private bool levelPlayed = false;
 	private bool levelFinished = false;
-	private bool smasherGoneHandled = true;
 	private float levelStartTime = 0f;
 	private float levelEndTime = 0f;
 	private float nextEnemySpawnTime = 0f;
@@ -316,7 +315,6 @@ public class GameManager : Singleton<GameManager>
 		gameOn = true;
 		levelPlayed = true;
 		levelFinished = false;
-		smasherGoneHandled = false;
 		levelStartTime = Time.time;
 		nextEnemySpawnTime = 0f;
 		savedFriends = 0;
@@ -443,11 +441,6 @@ public class GameManager : Singleton<GameManager>
 
 	public void OnSmasherGone()
 	{
-		if (smasherGoneHandled)
-		{
-			return;
-		}
-		smasherGoneHandled = true;
 		EndGame();
 		ClearField();
 

@@ -13,7 +13,7 @@ public class Health : MonoBehaviour
 		
 		health -= amount;
 
-		if (health < 0) 
+		if (health <= 0) 
 		{
 			gameObject.BroadcastMessage("OnDeath");
 			deadAlready = true;

@@ -55,7 +55,7 @@ public class HighScoreList : MonoBehaviour
 		{
 			int oldValue = maxScoreKeepDays;
 			maxScoreKeepDays = (value > 0 ? value : 0);
-			if(oldValue > maxScoreKeepDays)
+			if(oldValue == 0 || oldValue > maxScoreKeepDays)
 				ReAddEntries();
 		}
 	}

@@ -147,7 +147,7 @@ public class LevelInfoWindowController : WindowController
 	
 	private void ActivateMedals(int score, bool instantActivation)
 	{
-		if(score > GameManager.Instance.GetCurrentLevel().bronzeScore && !bronzeMedal.activeInHierarchy)
+		if(score >= GameManager.Instance.GetCurrentLevel().bronzeScore && !bronzeMedal.activeInHierarchy)
 		{
 			if(instantActivation || Time.time - lastMedalActivateTime > 1f)
 			{
@@ -156,7 +156,7 @@ public class LevelInfoWindowController : WindowController
 			}
 		}
 		
-		if(score > GameManager.Instance.GetCurrentLevel().silverScore && !silverMedal.activeInHierarchy)
+		if(score >= GameManager.Instance.GetCurrentLevel().silverScore && !silverMedal.activeInHierarchy)
 		{
 			if(instantActivation || Time.time - lastMedalActivateTime > 1f)
 			{
@@ -165,7 +165,7 @@ public class LevelInfoWindowController : WindowController
 			}
 		}
 		
-		if(score > GameManager.Instance.GetCurrentLevel().goldScore && !goldMedal.activeInHierarchy)
+		if(score >= GameManager.Instance.GetCurrentLevel().goldScore && !goldMedal.activeInHierarchy)
 		{
 			if(instantActivation || Time.time - lastMedalActivateTime > 1f)
 			{

@@ -66,6 +66,7 @@ public class SaveLoad: MonoBehaviour{
 			PlayerPrefs.SetString("PendingInvite." + counter + ".requestIds", string.Join(",", invites[playerId].ToArray()));
 			counter++;
 		}
+		PlayerPrefs.DeleteKey("PendingInvite." + counter + ".playerId");
 		PlayerPrefs.SetString("LastLevelCompletionDate", string.Format("{0:s}", GameManager.Instance.lastLevelCompletionDate));
 		
 		PlayerPrefs.SetInt("CurrentPhaseNumber", GameManager.Instance.GetCurrentPhaseNumber());

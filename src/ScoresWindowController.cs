@@ -96,6 +96,7 @@ public class ScoresWindowController : WindowController
             else
             {
                 headerText.text = HeaderBeginning() + "Weekly World Top";
+                headerText.Commit();
                 loginFacebookInfoText.gameObject.SetActive(true);
                 highScoreList.gameObject.SetActive(false);
                 loginFacebookButton.gameObject.SetActive(true);

@@ -201,10 +201,10 @@ public class SelsarenScoresUpdateRequest : SelsarenScoresRequest{
 				Debug.LogError("SelsarenScoresApi::SetRequest - score and topScore were both zero for SelsarenScoreInfo identified by score type: " + scoreInfo.scoreType + " and player id " + scoreInfo.playerId + ". Skipping sending this score.");
 			}else{
 				if(scoreInfo.score != 0){
-					scoreInfoMap["s"] = scoreInfo.score.ToString();
+					scoreInfoMap["s"] = scoreInfo.score.ToString(CultureInfo.InvariantCulture);
 				}
 				if(scoreInfo.topScore != 0){
-					scoreInfoMap["ts"] = scoreInfo.topScore.ToString();
+					scoreInfoMap["ts"] = scoreInfo.topScore.ToString(CultureInfo.InvariantCulture);
 				}
 				if(!string.IsNullOrEmpty(scoreInfo.appData)){
 					scoreInfoMap["d"] = scoreInfo.appData;
@@ -247,7 +247,7 @@ public class SelsarenScoresFetchRequest : SelsarenScoresRequest{
 		List<object> filters = new List<object>();
 		
 		// now create the message body in the format needed by the server, we work with a list of maps here
-		foreach(SelsarenScoresRequestFilter constraint in fetchFilters){
+		foreach(SelsarenScoresRequestFilter constraint in fetchFilters ?? new List<SelsarenScoresRequestFilter>()){
 			Dictionary<string, string> filterMap = new Dictionary<string, string>();
 			if(constraint.scoreTypes != null && constraint.scoreTypes.Count > 0){
 				filterMap["scts"] = string.Join(",", constraint.scoreTypes.ToArray());
@@ -310,8 +310,9 @@ public class SelsarenScoresFetchRequest : SelsarenScoresRequest{
 		if (list.Count == 0){
 			return highscores;
 		}
-		int jsonObjectCounter = 0;
+		int jsonObjectCounter = -1;
 		foreach (object obj in list){
+			jsonObjectCounter++;
 			Dictionary<string, object> dict = (Dictionary<string, object >) obj;
 			
 			object objScoreType = null;		// score type
@@ -348,7 +349,7 @@ public class SelsarenScoresFetchRequest : SelsarenScoresRequest{
 				continue;
 			}
 			
-			found = float.TryParse((string) objScore, out finalScore);
+			found = float.TryParse((string) objScore, NumberStyles.Float, CultureInfo.InvariantCulture, out finalScore);
 			if(!found){
 				Debug.LogError("SelsarenScoresFetchRequest::GetScores - could not parse float score from s '" + (string) objScore + "' in JSON object at index " + jsonObjectCounter + ". JSON Response: " + requestString);
 				continue;
@@ -376,7 +377,6 @@ public class SelsarenScoresFetchRequest : SelsarenScoresRequest{
 			}
 			
 			highscores.Add(si);
-			jsonObjectCounter++;
 		}
 		
 		return highscores;

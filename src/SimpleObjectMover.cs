@@ -127,7 +127,7 @@ public class SimpleObjectMover : MonoBehaviour
             var time = targetHoverTime - (Time.time - targetHoverStartTime);
             distance = Mathf.SmoothDamp(0, smoothDistance, ref currentTargetingSpeed, time);
 
-            var change = distance * c;
+            var change = distance * c.normalized;
 
             if (Time.deltaTime > 0)
                 speed = change / Time.deltaTime;

@@ -232,7 +232,7 @@ public class Smash : MonoBehaviour
 			
 			float normalizedDistance = distance / distributedStrikeMaxDistance;
 			float dampeningFactor = distributedStrikeProbabilityDampening.Evaluate(normalizedDistance);
-			float probability = distributedStrikeBaseProbability * dampeningFactor * Time.deltaTime;
+			float probability = distributedStrikeBaseProbability * dampeningFactor * (Time.time - lastDistributedStrikesApplyTime);
 
 			if (Random.Range(0.0f, 1.0f) < probability)
 			{

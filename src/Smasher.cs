@@ -191,7 +191,7 @@ public class Smasher : MonoBehaviour {
 	#region internal methods
 	// Update is called once per frame
 	void Update () {
-		if (transform.position.y > initialPosition.y + 12.5f) {
+		if (!isGone && transform.position.y > initialPosition.y + 12.5f) {
 			Singleton<GameManager>.Instance.OnSmasherGone();
 			isGone = true;
 		}

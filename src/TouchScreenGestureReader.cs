@@ -59,7 +59,7 @@ public class TouchScreenGestureReader : MonoBehaviour
             switch (touch.phase) {
             case TouchPhase.Began:
                 if (activeGestures.ContainsKey (touch.fingerId))
-                    return;
+                    continue;
                 GestureInfo gi = new GestureInfo ();
                 gi.AddTouch (touch);
                 activeGestures.Add (touch.fingerId, gi);

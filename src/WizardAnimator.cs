@@ -233,7 +233,7 @@ public class WizardAnimator : MonoBehaviour
                 );
             
             leftHand.transform.localPosition = Vector3.Lerp (lh, leftHandOriginalPosition + rhMove, 0.1f);
-            leftHand.transform.localEulerAngles = new Vector3 (0f, 0f, Mathf.LerpAngle (leftHand.transform.localRotation.z, 0.0f, 0.1f));
+            leftHand.transform.localEulerAngles = new Vector3 (0f, 0f, Mathf.LerpAngle (leftHand.transform.localEulerAngles.z, 0.0f, 0.1f));
 
         }
     }
@@ -314,7 +314,7 @@ public class WizardAnimator : MonoBehaviour
             angleZWeapon = Mathf.LerpAngle (wpn.z, wpnAngle, 0.1f);
             
             this.lastRightHandPointTargetTime = Time.time;
-        } else if (Time.time - this.animateKillStartTime < 2.5f) { 
+        } else if (this.animateKillStartTime != 0f && Time.time - this.animateKillStartTime < 2.5f) { 
             // animate killing
             
             Vector3 v2 = this.killPosition;
@@ -406,6 +406,7 @@ public class WizardAnimator : MonoBehaviour
     public void AnimateKill (Vector3 killPosition)
     {
         if (killPosition != this.lastAttackPosition) {
+            this.lastAttackPosition = killPosition;
             this.killPosition = killPosition;
             this.animateKillStartTime = Time.time;
             this.killParticleEffectMade = false;

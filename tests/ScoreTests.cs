@@ -118,7 +118,9 @@ public class ScoreTests
 	public void OldScoresAreDroppedByMaxScoreKeepDays()
 	{
 		HighScoreList list = List(HighScoreList.HighScoreListType.HighScoresList);
+		list.Add("c", "C", DateTime.Today.AddDays(-11), 50);
 		list.MaxScoreKeepDays = 10;
+		Assert.Equal(0, list.Count);
 		list.Add("a", "A", DateTime.Today.AddDays(-9), 30);
 		list.Add("b", "B", DateTime.Today.AddDays(-2), 20);
 		Assert.Null(list.Add("c", "C", DateTime.Today.AddDays(-11), 50));

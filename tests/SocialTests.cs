@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -91,6 +93,13 @@ public class SocialTests
 		Play.Click(host, "Play Again");
 		Assert.Equal("Sword Spell(Clone)", host.Screen()["buttons"]);
 		Assert.Null(Play.Text(host, "Sword Collection/Count"));
+
+		// a saved invite that is gone is not saved again
+		gm.pendingInvites["300"] = new List<string> { "r" };
+		SaveLoad.SaveConfig();
+		gm.pendingInvites.Clear();
+		SaveLoad.SaveConfig();
+		Assert.False(PlayerPrefs.HasKey("PendingInvite.0.playerId"));
 	}
 
 	[Fact]
@@ -129,6 +138,7 @@ public class SocialTests
 	{
 		ScoreServer server = new ScoreServer(0);
 		server.Start();
+		CultureInfo culture = CultureInfo.CurrentCulture;
 		try
 		{
 			int carol = FinishLevel(LoggedIn(FacebookFile("300", "Carol", null, null, false), server.Url));
@@ -149,9 +159,15 @@ public class SocialTests
 			gm.phases[0].levels[0].bronzeScore = 1000;
 			Play.Click(bob, "Play Level");
 			Assert.True(Play.Until(bob, () => (Play.Text(bob, "HUD/Target") ?? "").Contains("Alice"), 5));
+
+			// a fractional score on a comma-decimal device, fetched with no filters
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			Assert.Null(new SelsarenScoresUpdateRequest("1.1 half", "200", 12.5f, null).GetWWWRequest().error);
+			Assert.Contains(SelsarenScoresApi.Instance.GetScores(null).GetScores(), s => s.scoreType == "1.1 half" && s.score == 12.5f);
 		}
 		finally
 		{
+			CultureInfo.CurrentCulture = culture;
 			server.Stop();
 		}
 	}

@@ -23,7 +23,13 @@ public class SpellTests
 		SmashContainer first = Collect(host, 1);
 		Assert.Equal(host.scene.gameManager.smashContainerCollections[1].transform, first.transform.parent);
 		Collect(host, 1);
-		Collect(host, 1);
+		// a container eases off from where it dropped, several units away
+		SmashContainerCollection swords = host.scene.gameManager.smashContainerCollections[1];
+		SmashContainer dropped = host.scene.gameManager.OnSmashContainerDropped(new Vector3(-2, 0, 0), swords.containerPrefab);
+		float distance = (dropped.transform.position - swords.transform.position).magnitude;
+		host.Run(0.1f);
+		Assert.True((dropped.transform.position - swords.transform.position).magnitude > distance * 0.95f);
+		Assert.True(Play.Until(host, () => swords.Count == 2, 5));
 		Assert.Equal("3", Play.Text(host, "Sword Collection/Count"));
 	}
 
@@ -74,6 +80,23 @@ public class SpellTests
 		x = zombie.transform.position.x;
 		host.Run(1);
 		Assert.True(zombie.transform.position.x > x);
+	}
+
+	[Fact]
+	public void DistributedStrikesHitZombiesInRangeAtTheirRate()
+	{
+		GameHost host = Play.Start();
+		Play.Level(host, 1);
+		SmashContainer wind = Collect(host, 2);
+		Smash smash = wind.containedSmash;
+		smash.distributedStrikesAddTime = 0.3f;
+		smash.distributedStrikeMinProbability = smash.distributedStrikeMaxProbability = 6;
+		smash.distributedStrikeMaxDistance = 30;
+		smash.distributedStrikeProbabilityDampening = smash.continuousDamageDampening;
+		smash.minDirectDamage = smash.maxDirectDamage = 1000;
+		SmashEnemy zombie = Play.Enemy(host, 100, 20);
+		Play.Click(host, wind.name);
+		Assert.True(zombie == null);
 	}
 
 	[Theory]

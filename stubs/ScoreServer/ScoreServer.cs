@@ -141,7 +141,7 @@ public class ScoreServer {
 
 	static bool ParseScore(string text, out double score) {
 		score = 0;
-		return text != null && (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out score) || double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out score));
+		return text != null && double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out score);
 	}
 
 	// SQL LIKE: % any run, _ one character, \ escapes; case-insensitive as MySQL's default collation

@@ -38,6 +38,7 @@ namespace UnityEngine
 		public static void SetString(string key, string value) { Prefs[key] = value ?? ""; }
 		public static void SetInt(string key, int value) { Prefs[key] = value; }
 		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
+		public static void DeleteKey(string key) { Prefs.Remove(key); }
 		public static void DeleteAll() { Prefs.Clear(); }
 
 		public static void Save()
