@@ -52,7 +52,7 @@ public class WindowController : MonoBehaviour
     {
         if (gameObject.activeInHierarchy &&  currentOperation == WindowOperation.activating) {
             return;
-            // QUIRK: do nothing - if pressing button multiple times quickly,
+            // do nothing - if pressing button multiple times quickly,
             // let the animation finish for activating - not deactivate
             // just because the last button press was close to deactivate button.
         }

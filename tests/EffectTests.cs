@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 13 (effects and animation) and job 16 (text for the fonts).
+// Effects, animation and text for the fonts.
 public class EffectTests
 {
 	[Fact]

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 1 and 2: playing a level, its modes and its end.
+// Playing a level, its modes and its end.
 public class LevelTests
 {
 	[Fact]

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 5, 6, 7 and 9: the score HUD, high-score lists, save and load, and the menus around them.
+// The score HUD, high-score lists, save and load, and the menus around them.
 public class ScoreTests
 {
 	[Fact]

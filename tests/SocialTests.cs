@@ -6,7 +6,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 8, 10, 11 and 12: online scores, the lite version, Facebook and ads.
+// Online scores, the lite version, Facebook and ads.
 public class SocialTests
 {
 	static string FacebookFile(string id, string name, string friendId, string friendName, bool installed)

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 3, 4, 13, 14 and 15: sword swipes, spell containers, wind, tutorials and gestures.
+// Sword swipes, spell containers, wind, tutorials and gestures.
 public class SpellTests
 {
 	static SmashContainer Collect(GameHost host, int collection)
