@@ -18,8 +18,8 @@ public class AnimationSpeedController : MonoBehaviour {
 	
 	private void Start()
 	{
-		AnimationState animation = this.animation[controlledAnimationName];
-		if (animation == null)
+		AnimationState animationState = this.animation[controlledAnimationName];
+		if (animationState == null)
 		{
 			Debug.LogError("AnimationSpeedController::Start - could not find animation " + controlledAnimationName + " in " + name);
 			enabled = false;
@@ -29,17 +29,17 @@ public class AnimationSpeedController : MonoBehaviour {
 		animationSpeedFactor = 1.0f;
 		animationSpeedFactor = UnityEngine.Random.Range(animationMinRandomSpeedFactor, animationMaxRandomSpeedFactor);
 		
-		animation.layer = setAnimationLayer;
-		animation.blendMode = setAnimationBlendMode;
+		animationState.layer = setAnimationLayer;
+		animationState.blendMode = setAnimationBlendMode;
 		
 		foreach(Transform mixingTransform in animationMixingTransforms) 
-			animation.AddMixingTransform(mixingTransform);
+			animationState.AddMixingTransform(mixingTransform);
 		
-		animation.speed = animationSpeedFactor;
-		animation.weight = 1;
+		animationState.speed = animationSpeedFactor;
+		animationState.weight = 1;
 		
 		// start animation
-		this.animation.Play(animation.name);
+		this.animation.Play(animationState.name);
 		
 		if (animationMoveSpeed != 0)
 			enabled = true;

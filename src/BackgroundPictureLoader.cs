@@ -75,18 +75,18 @@ public class BackgroundPictureLoader : MonoBehaviour {
 		{
 			float targetAspect = 16.0f / 9.0f;
 			
-			float ratio2 = (float)Screen.width / Screen.height;
+			float screenAspect = (float)Screen.width / Screen.height;
 			
-			float ratio2_norm = ratio2 / targetAspect;
+			float normalizedScreenAspect = screenAspect / targetAspect;
 			
 			float screenScaleX = 1920.0f / imageWidth;
 			float screenScaleY = 1080.0f / imageHeight;
 			
-			float ratioXN = screenScaleX * ratio2_norm;
-			float ratioYN = screenScaleY * ( 1 / ratio2_norm);
+			float aspectScaleX = screenScaleX * normalizedScreenAspect;
+			float aspectScaleY = screenScaleY * ( 1 / normalizedScreenAspect);
 			
-			scaleX = Mathf.Max(ratioXN, ratioYN, screenScaleX, screenScaleY);
-			scaleY = Mathf.Max(ratioXN, ratioYN, screenScaleX, screenScaleY);
+			scaleX = Mathf.Max(aspectScaleX, aspectScaleY, screenScaleX, screenScaleY);
+			scaleY = Mathf.Max(aspectScaleX, aspectScaleY, screenScaleX, screenScaleY);
 		}
 		
 		float worldPixelsPerMeter = GameManager.worldPixelsPerMeter;

@@ -80,7 +80,7 @@ public class GameInputController : Singleton<GameInputController> {
 		SmashEnemy enemy = closestEnemy.GetComponent<SmashEnemy>();
 		if (enemy == null)
 		{
-			Debug.LogError("GameInputController::DoAttack - no SmashEnemy component to attack in '" + closestEnemy.name + "' at " + closestEnemy.transform.position);
+			Debug.LogError("GameInputController::TapAttack - no SmashEnemy component to attack in '" + closestEnemy.name + "' at " + closestEnemy.transform.position);
 			return;
 		}
 

@@ -104,13 +104,13 @@ public class HighScoreList : MonoBehaviour
 	
 	public void DropOutEveryoneBut(string playerId)
 	{
-		List<HighScoreListEntry> newEntrys = new List<HighScoreListEntry>();
+		List<HighScoreListEntry> newEntries = new List<HighScoreListEntry>();
 		foreach(HighScoreListEntry listEntry in entries)
 		{
 			if(listEntry.playerId.CompareTo(playerId) == 0)
-				newEntrys.Add(listEntry);
+				newEntries.Add(listEntry);
 		}
-		entries = newEntrys;
+		entries = newEntries;
 	}
 
 	public int? GetIndex(HighScoreListEntry entry)

@@ -19,7 +19,7 @@ public class LightningBolt : MonoBehaviour
     Perlin noise;
     float oneOverZigs;
 
-    ParticleSystem.Particle[] p;
+    ParticleSystem.Particle[] particles;
 	int particleCount;
 
     void Start () 
@@ -47,9 +47,9 @@ public class LightningBolt : MonoBehaviour
 		oneOverZigs = 1.0f / (float)zigs;
 		particleSystem.Emit(zigs);
 		particleSystem.enableEmission = false;
-		p = new ParticleSystem.Particle[particleSystem.particleCount + 1];
+		particles = new ParticleSystem.Particle[particleSystem.particleCount + 1];
 
-		particleCount = particleSystem.GetParticles(p);
+		particleCount = particleSystem.GetParticles(particles);
 		
 		Invoke("Destroy", Random.Range(destroyMinTime, destroyMaxTime));
     }
@@ -79,9 +79,9 @@ public class LightningBolt : MonoBehaviour
 								noise.Noise(timez + position.x, timez + position.y, timez + position.z));
 			position += (offset * scale * ((float)i * oneOverZigs));
 
-			p[i].position = position;
+			particles[i].position = position;
 		}
 
-		particleSystem.SetParticles(p, particleCount);
+		particleSystem.SetParticles(particles, particleCount);
     }
 }

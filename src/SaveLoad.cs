@@ -176,10 +176,10 @@ public class SaveLoad: MonoBehaviour{
 		
 		// can rate me rewards levels
 		if(PlayerPrefs.HasKey("LastLevelCompletionDate")){
-			string ckValue = PlayerPrefs.GetString("LastLevelCompletionDate");
-			bool found = DateTime.TryParseExact(ckValue, "yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out GameManager.Instance.lastLevelCompletionDate);
+			string completionDate = PlayerPrefs.GetString("LastLevelCompletionDate");
+			bool found = DateTime.TryParseExact(completionDate, "yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out GameManager.Instance.lastLevelCompletionDate);
 			if(!found){
-				Debug.LogError("SaveLoad::LoadConfigV1 - could not parse DateTime from " + ckValue);
+				Debug.LogError("SaveLoad::LoadConfigV1 - could not parse DateTime from " + completionDate);
 			}
 		}
 		

@@ -57,7 +57,7 @@ public class SelsarenScoresApi : Singleton<SelsarenScoresApi>{
 			return null;
 		}
 		if( string.IsNullOrEmpty( playerId ) ){
-			Debug.LogError("SelsarenScoresRequestApi::UpdateScore - Empty player id was supplied.");
+			Debug.LogError("SelsarenScoresApi::UpdateScore - Empty player id was supplied.");
 			return null;
 		}
 
@@ -83,7 +83,7 @@ public class SelsarenScoresApi : Singleton<SelsarenScoresApi>{
 			return null;
 		}
 		if( scores == null || scores.Count == 0 ){
-			Debug.LogError("SelsarenScoresRequestApi::UpdateScores - Parameter scores was null or empty.");
+			Debug.LogError("SelsarenScoresApi::UpdateScores - Parameter scores was null or empty.");
 			return null;
 		}
 
@@ -367,16 +367,16 @@ public class SelsarenScoresFetchRequest : SelsarenScoresRequest{
 			}
 			
 			// construct SelsarenScoreInfo object for output
-			SelsarenScoreInfo si = new SelsarenScoreInfo();
-			si.scoreType = (string) objScoreType;
-			si.playerId = (string) objPlayerId;
-			si.score = finalScore;
-			si.performedAt = performedAtDate;
+			SelsarenScoreInfo scoreInfo = new SelsarenScoreInfo();
+			scoreInfo.scoreType = (string) objScoreType;
+			scoreInfo.playerId = (string) objPlayerId;
+			scoreInfo.score = finalScore;
+			scoreInfo.performedAt = performedAtDate;
 			if(objJsonSuffix != null){
-				si.appData = (string) objJsonSuffix; 
+				scoreInfo.appData = (string) objJsonSuffix; 
 			}
 			
-			highscores.Add(si);
+			highscores.Add(scoreInfo);
 		}
 		
 		return highscores;

@@ -118,26 +118,26 @@ public class Smash : MonoBehaviour
 		Vector2 lastPos = gesture.LastTouch.position;
 		Vector2 prevPos = gesture.PreviousTouch.position;
 		Ray lastPosRay = Camera.main.ScreenPointToRay(lastPos);
-		Vector3 s2 = lastPosRay.GetPoint(0.0f);
+		Vector3 lastPoint = lastPosRay.GetPoint(0.0f);
 		Ray prevPosRay = Camera.main.ScreenPointToRay(prevPos);
-		Vector3 s1 = prevPosRay.GetPoint(0.0f);
-		RaycastHit2D[] hitInfos = GameManager.Instance.GetHitEnemies(s1, s2);
+		Vector3 prevPoint = prevPosRay.GetPoint(0.0f);
+		RaycastHit2D[] hitInfos = GameManager.Instance.GetHitEnemies(prevPoint, lastPoint);
 		if (hitInfos != null && hitInfos.Length > 0)
 		{
 			SwipeAttack(hitInfos);
 		}
 
 		// Smasher swipe attack again!
-		GameManager.Instance.smasher.OnSwipe(s2);
+		GameManager.Instance.smasher.OnSwipe(lastPoint);
 
 		swipeEffect.HandleSwipe(gesture, hitInfos);
 	}
 	
 	void SwipeAttack(RaycastHit2D[] hitInfos)
 	{
-		foreach (RaycastHit2D collision2D in hitInfos)
+		foreach (RaycastHit2D hitInfo in hitInfos)
 		{
-			GameObject go = collision2D.collider.gameObject;
+			GameObject go = hitInfo.collider.gameObject;
 			SmashEnemy enemy = go.GetComponent<SmashEnemy>();
 			Health health = go.GetComponent<Health>();
 				
@@ -261,8 +261,8 @@ public class Smash : MonoBehaviour
 			}
 			if (enemyDeadCreateEffect != null)
 			{
-				SmashEffect secondarySmash = Instantiate(enemyDeadCreateEffect) as SmashEffect;
-				secondarySmash.transform.position = health.gameObject.transform.position;
+				SmashEffect secondaryEffect = Instantiate(enemyDeadCreateEffect) as SmashEffect;
+				secondaryEffect.transform.position = health.gameObject.transform.position;
 			}
 		}
 

@@ -51,11 +51,11 @@ public class SmashEnemy : MonoBehaviour
 			return;
 		}
 
-		Smasher s = GameManager.Instance.smasher;
-		Vector2 p = uiItem.Touch.position;
-		Ray ray = Camera.main.ScreenPointToRay(p);
+		Smasher smasher = GameManager.Instance.smasher;
+		Vector2 touchPosition = uiItem.Touch.position;
+		Ray ray = Camera.main.ScreenPointToRay(touchPosition);
 		Vector3 attackPos = ray.GetPoint(transform.position.z - Camera.main.transform.position.z - 1.0f);
-		s.Attack(this, attackPos);
+		smasher.Attack(this, attackPos);
 	}
 
 	void OnDamageReceived()
@@ -127,18 +127,18 @@ public class SmashEnemy : MonoBehaviour
 			foreach (DroppableSmashBodypart bodypart in bodyparts)
 			{
 				float health = gameObject.GetComponent<Health>().health;
-				float count = lastHealth - health;
-				float speed = count / 150.0f < 1.0f ? count / 150.0f : 1.0f;
+				float damage = lastHealth - health;
+				float removalForce = damage / 150.0f < 1.0f ? damage / 150.0f : 1.0f;
 
-				bodypart.Drop(speed, transform.position.y);
+				bodypart.Drop(removalForce, transform.position.y);
 			}
 		}
 
 		if (deathEffectPrefab != null)
 		{
-			GameObject source = Instantiate(deathEffectPrefab) as GameObject;
-			source.transform.position = transform.position;
-			source.SetActive(true);
+			GameObject deathEffect = Instantiate(deathEffectPrefab) as GameObject;
+			deathEffect.transform.position = transform.position;
+			deathEffect.SetActive(true);
 		}
 
 		GameManager.Instance.OnEnemyDeath(this, dropSomething);

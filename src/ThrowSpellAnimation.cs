@@ -21,10 +21,10 @@ public class ThrowSpellAnimation : MonoBehaviour
 
         // find spell collection for container
         GameManager gm = GameManager.Instance;
-        foreach (SmashContainerCollection cgc in gm.smashContainerCollections) {
+        foreach (SmashContainerCollection collection in gm.smashContainerCollections) {
             
-            if (cgc.containerPrefab == thrownSpellPrefab) {
-                targetCollection = cgc;
+            if (collection.containerPrefab == thrownSpellPrefab) {
+                targetCollection = collection;
                 break;
             }
         }

@@ -179,9 +179,9 @@ public class WizardAnimator : MonoBehaviour
             
             float distanceX = Mathf.Abs (this.transform.position.x - targetPosition.x);
             if (distanceX < 8f) {
-                float _beardNoiseFactor = this.beardMoveNoiseStrength * 
+                float beardNoiseFactor = this.beardMoveNoiseStrength * 
                 this.noise.Noise ((Time.time + this.noiseOffset) * this.beardMoveNoiseSpeed);
-                beardMovement = Mathf.Lerp (0, this.beardMovementMax, (8f - distanceX) / 8f + _beardNoiseFactor);
+                beardMovement = Mathf.Lerp (0, this.beardMovementMax, (8f - distanceX) / 8f + beardNoiseFactor);
             }
         } else {
             beardMovement = Mathf.Lerp (0, this.beardMovementMax, 3f * (Time.time - this.shoutStartTime));
@@ -224,7 +224,7 @@ public class WizardAnimator : MonoBehaviour
             animateAttack = false;
         } else {
             
-            Vector3 rhMove = new Vector3 (
+            Vector3 lhMove = new Vector3 (
                 leftHandMoveNoiseStrength * noise.Noise ((Time.time + noiseOffset) * 
                                                          leftHandMoveNoiseSpeed), 
                 leftHandMoveNoiseStrength * noise.Noise ((Time.time + 2 * noiseOffset) * 
@@ -232,7 +232,7 @@ public class WizardAnimator : MonoBehaviour
                 0
                 );
             
-            leftHand.transform.localPosition = Vector3.Lerp (lh, leftHandOriginalPosition + rhMove, 0.1f);
+            leftHand.transform.localPosition = Vector3.Lerp (lh, leftHandOriginalPosition + lhMove, 0.1f);
             leftHand.transform.localEulerAngles = new Vector3 (0f, 0f, Mathf.LerpAngle (leftHand.transform.localEulerAngles.z, 0.0f, 0.1f));
 
         }
