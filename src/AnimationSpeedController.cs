@@ -26,7 +26,6 @@ public class AnimationSpeedController : MonoBehaviour {
 			return;
 		}
 
-		animationSpeedFactor = 1.0f;
 		animationSpeedFactor = UnityEngine.Random.Range(animationMinRandomSpeedFactor, animationMaxRandomSpeedFactor);
 		
 		animationState.layer = setAnimationLayer;

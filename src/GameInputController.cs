@@ -18,10 +18,10 @@ public class GameInputController : Singleton<GameInputController> {
 			Debug.LogWarning("GameInputController - gameobject doesn't contain gesture reader.");
 			return;
 		}
-		gestureReader.RegisterMoveHandler(new TouchScreenGestureReader.MoveHandler(MoveHandler));
-		gestureReader.RegisterTapHandler(new TouchScreenGestureReader.TapHandler(TapHandler));
-		gestureReader.RegisterReleaseHandler(new TouchScreenGestureReader.ReleaseHandler(ReleaseHandler));
-		gestureReader.RegisterPressHandler(new TouchScreenGestureReader.PressHandler(PressHandler));
+		gestureReader.RegisterMoveHandler(MoveHandler);
+		gestureReader.RegisterTapHandler(TapHandler);
+		gestureReader.RegisterReleaseHandler(ReleaseHandler);
+		gestureReader.RegisterPressHandler(PressHandler);
 	}
 
 	private void Update()

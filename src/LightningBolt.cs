@@ -44,7 +44,7 @@ public class LightningBolt : MonoBehaviour
 
 		transform.position = new Vector3(Random.Range(1.0f, 12.0f), 12, 0);
 
-		oneOverZigs = 1.0f / (float)zigs;
+		oneOverZigs = 1.0f / zigs;
 		particleSystem.Emit(zigs);
 		particleSystem.enableEmission = false;
 		particles = new ParticleSystem.Particle[particleSystem.particleCount + 1];
@@ -72,12 +72,12 @@ public class LightningBolt : MonoBehaviour
 
 		for (int i = 0; i < particleCount; i++)
 		{
-			Vector3 position = Vector3.Lerp(transform.position, target, oneOverZigs * (float)i);
+			Vector3 position = Vector3.Lerp(transform.position, target, oneOverZigs * i);
 
 			Vector3 offset = new Vector3(noise.Noise(timex + position.x, timex + position.y, timex + position.z),
 								noise.Noise(timey + position.x, timey + position.y, timey + position.z),
 								noise.Noise(timez + position.x, timez + position.y, timez + position.z));
-			position += (offset * scale * ((float)i * oneOverZigs));
+			position += (offset * scale * (i * oneOverZigs));
 
 			particles[i].position = position;
 		}

@@ -135,7 +135,7 @@ public class SaveLoad: MonoBehaviour{
 		GameManager gm = GameManager.Instance;
 		
 		if(PlayerPrefs.HasKey("AskRating")){
-			gm.askRating = PlayerPrefs.GetInt("AskRating")==1?true:false;
+			gm.askRating = PlayerPrefs.GetInt("AskRating")==1;
 		}
 		
 		if(PlayerPrefs.HasKey("GameStartCount")){
@@ -183,8 +183,7 @@ public class SaveLoad: MonoBehaviour{
 			}
 		}
 		
-		int installTime = PlayerPrefs.GetInt("InstallTime", 0);
-		gm.installTime = installTime;
+		gm.installTime = PlayerPrefs.GetInt("InstallTime", 0);
 		
 		return true;
 	}
@@ -211,7 +210,6 @@ public class SaveLoad: MonoBehaviour{
 		string name = PlayerPrefs.GetString("HSList." + listIndex + "." + listType + ".name");
 		HighScoreList list = GameManager.Instance.GetHighScoreListInternal(name);
 		int entryCounter = 0;
-		entryCounter = 0;
 		while(PlayerPrefs.HasKey("ListEntry." + listIndex + "." + listType + ".name" + entryCounter)){
 			string entryPlayerName = PlayerPrefs.GetString("ListEntry." + listIndex + "." + listType + ".name" + entryCounter);
 			string entryPlayerId = PlayerPrefs.GetString("ListEntry." + listIndex + "." + listType + ".id" + entryCounter);

@@ -44,9 +44,8 @@ public class ScoresWindowController : WindowController
         else
         {
             inviteFriendsInfoText.gameObject.SetActive(false);
-            var active = true;
-            nextHighScoreListButton.SetActive(active);
-            prevHighScoreListButton.SetActive(active);
+            nextHighScoreListButton.SetActive(true);
+            prevHighScoreListButton.SetActive(true);
 
             if (GameManager.Instance.IsPlayerLoggedInFB())
                 SetHighscoreList(1);

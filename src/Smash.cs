@@ -138,7 +138,6 @@ public class Smash : MonoBehaviour
 		foreach (RaycastHit2D hitInfo in hitInfos)
 		{
 			GameObject go = hitInfo.collider.gameObject;
-			SmashEnemy enemy = go.GetComponent<SmashEnemy>();
 			Health health = go.GetComponent<Health>();
 				
 			if (health == null) continue;

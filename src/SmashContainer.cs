@@ -91,8 +91,7 @@ public class SmashContainer : MonoBehaviour
 			}
 			
 			Smash secondarySmash = Instantiate(containedSmash) as Smash;
-			Vector3 vec = new Vector3(go.transform.position.x, hitInfo.point.y, go.transform.position.z);
-			secondarySmash.transform.position = vec;
+			secondarySmash.transform.position = new Vector3(go.transform.position.x, hitInfo.point.y, go.transform.position.z);
 
 			secondarySmash.SetTarget(go);
 
@@ -108,9 +107,6 @@ public class SmashContainer : MonoBehaviour
 			return;
 		}
 
-		Vector3 screenPos = Camera.main.WorldToScreenPoint(thrownObject.transform.position);
-		Ray ray = Camera.main.ScreenPointToRay(screenPos);
-		
 		if (       (hitEnemy && thrownObject.transform.position.x < hitEnemy.transform.position.x)
 			    || Time.time - throwTime > 2.0f)
 		{
@@ -140,7 +136,7 @@ public class SmashContainer : MonoBehaviour
 		{
 			return;
 		}
-		hitEnemy = otherGameObject.gameObject.GetComponent<SmashEnemy>();
+		hitEnemy = otherGameObject.GetComponent<SmashEnemy>();
 		if (hitEnemy == null) {
 			Debug.LogError("SmashContainer::OnTriggerEnter - hit " + otherGameObject + " on Enemies layer but it did not contain SmashEnemy component!");
 		}

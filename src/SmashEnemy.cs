@@ -159,7 +159,6 @@ public class SmashEnemy : MonoBehaviour
 		if (motor)
 		{
 			float windStrength = GameManager.Instance.GetCurrentWindStrength();
-			float previousSpeedX = motor.speed.x;
 			motor.speed.x = originalMoveSpeed.x - windStrength;
 		}
 	}

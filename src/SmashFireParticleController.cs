@@ -20,7 +20,7 @@ public class SmashFireParticleController : MonoBehaviour
 		// Lazy initialization of speed factors
 		if (speedFactorsCount < particleCount)
 		{
-			int limit = (int)(Mathf.Max((int)(particleSystem.emissionRate * particleSystem.startLifetime + 10.0f), 2 * particleCount));
+			int limit = Mathf.Max((int)(particleSystem.emissionRate * particleSystem.startLifetime + 10.0f), 2 * particleCount);
 			speedFactors = new float[limit];
 			speedFactorsCount = limit;
 			for (int i = 0; i < speedFactorsCount; i++)

@@ -82,8 +82,6 @@ public class SwordUsageAnimation : MonoBehaviour {
 		
 		yield return new WaitForSeconds(0.3f);
 		
-		Smasher smasher = Singleton<GameManager>.Instance.smasher;
-		
 		Vector3 stopDragPosition = grabContainerPosition;
 		
 		stopDragPosition += new Vector3(-5, 5, 0);

@@ -121,7 +121,6 @@ public class TouchScreenGestureReader : MonoBehaviour
         GestureInfo gestureInfo = activeGestures [touch.fingerId];
         gestureInfo.AddTouch (touch);
 
-        float delta = gestureInfo.GetTotalDeltaTime ();
         Vector2 positionDelta = gestureInfo.GetTotalDeltaPosition ();
         float distance = positionDelta.magnitude;
 
