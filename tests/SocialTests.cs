@@ -162,7 +162,7 @@ public class SocialTests
 
 			// a fractional score on a comma-decimal device, fetched with no filters
 			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-			Assert.Null(new SelsarenScoresUpdateRequest("1.1 half", "200", 12.5f, null).GetWWWRequest().error);
+			Assert.Null(SelsarenScoresApi.Instance.UpdateScore("1.1 half", "200", 12.5f, null).GetWWWRequest().error);
 			Assert.Contains(SelsarenScoresApi.Instance.GetScores(null).GetScores(), s => s.scoreType == "1.1 half" && s.score == 12.5f);
 		}
 		finally
